@@ -374,8 +374,9 @@ namespace ueboot_win
 
         private void logger_drv_ins(object sender, DataReceivedEventArgs e)
         {
-            // e.Data is null once a stream closes, which appends an empty line.
-            tb_result.Text += e.Data + Environment.NewLine;
+            // e.Data is null once a stream closes, which appends an empty line. Output and error
+            // lines arrive on two threads at once, so one appends at a time.
+            lock (tb_result) tb_result.Text += e.Data + Environment.NewLine;
         }
 
         /// <summary>

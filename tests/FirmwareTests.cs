@@ -23,7 +23,7 @@ namespace ueboot_win.Tests
             app.SetDebug(debug);
             int mark = app.Text("tb_result").Length;
             app.SelectFirmware(package.Path);
-            WaitFor(() => app.Text("tb_result").Contains("FW 1 at bag address"));
+            WaitFor(() => app.Text("tb_result").Substring(mark).Contains("FW 1 at bag address"));
             return app.Text("tb_result").Substring(mark);
         }
 
