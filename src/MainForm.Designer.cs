@@ -111,6 +111,7 @@ namespace ueboot_win
             // 
             // btn_start_flash
             // 
+            this.btn_start_flash.Enabled = false;
             this.btn_start_flash.Location = new System.Drawing.Point(712, 40);
             this.btn_start_flash.Name = "btn_start_flash";
             this.btn_start_flash.Size = new System.Drawing.Size(134, 88);

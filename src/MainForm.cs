@@ -172,7 +172,7 @@ namespace ueboot_win
             }
             else
             {
-                btn_start_flash.Enabled = true;
+                btn_start_flash.Enabled = tb_fw_filepath.Text != "";
             }
         }
 

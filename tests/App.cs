@@ -104,7 +104,7 @@ namespace ueboot_win.Tests
             return text;
         }
 
-        /// <summary>Clicks '...' and, in the Open dialog, types the path and clicks Open.</summary>
+        /// <summary>Clicks '...' and, in the Open dialog, types the path and clicks Open (null: Cancel).</summary>
         public void SelectFirmware(string path)
         {
             Click("btn_sel_fw_file");
@@ -113,7 +113,7 @@ namespace ueboot_win.Tests
             {
                 List<Control> controls = All(dialog).ToList();
                 controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown && c.Visible).Text = path;
-                controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+                controls.OfType<Button>().First(b => b.Text.Replace("&", "") == (path == null ? "Cancel" : "Open")).PerformClick();
             }));
         }
 

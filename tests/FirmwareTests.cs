@@ -64,6 +64,24 @@ namespace ueboot_win.Tests
         }
 
         [Fact]
+        public void SelectFirmware_Cancelled_KeepsStartFlashAsItWas()
+        {
+            app.SelectFirmware(new Package(Fault.Body).Path);
+            app.CloseMessageBox();
+            Cancel();
+            Assert.False(FlashEnabled);
+            Select(new Package(Fault.None), false);
+            Cancel();
+            Assert.True(FlashEnabled);
+        }
+
+        private void Cancel()
+        {
+            app.SelectFirmware(null);
+            WaitFor(() => app.Ui(() => Application.OpenForms.Count == 1));
+        }
+
+        [Fact]
         public void StartFlash_SendsTheBagToTheDevice()
         {
             app.Plug(new byte[8], new byte[6]);
