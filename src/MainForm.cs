@@ -34,17 +34,17 @@ namespace ueboot_win
             // The Windows USB factory must be registered before StartListening so connected
             // devices can be found.
             WindowsUsbDeviceFactory.Register(Logger, Tracer);
-            USB.DeviceConnected += new EventHandler(_DeviceConnection_DeviceConnected);
-            USB.DeviceDisconnected += new EventHandler(_DeviceConnection_DeviceDisconnected);
+            USB.DeviceConnected += new EventHandler(USB_DeviceConnected);
+            USB.DeviceDisconnected += new EventHandler(USB_DeviceDisconnected);
             USB.StartListening();
         }
 
-        private void _DeviceConnection_DeviceDisconnected(object sender, EventArgs e)
+        private void USB_DeviceDisconnected(object sender, EventArgs e)
         {
             label_state.Text = "Not Connected";
         }
 
-        private async void _DeviceConnection_DeviceConnected(object sender, EventArgs e)
+        private async void USB_DeviceConnected(object sender, EventArgs e)
         {
             // A missing address only warns. A missing info block below stops the handler and
             // leaves the state label as it was.
