@@ -159,7 +159,7 @@ namespace ueboot_win
                     // Image i's offset is at header byte 7 + 4*i. For example, i = 2 reads bytes
                     // 15..18. The 23-byte header has room for four offsets.
                     uint fw_addr = BitConverter.ToUInt32(fw_bag_info, i * 4 + 7);
-                    tb_result.Text += "FW " + i.ToString() + " at bag address:0x" + Convert.ToString((long)fw_addr, 16) + Environment.NewLine;
+                    tb_result.Text += "FW " + i.ToString() + " at bag address:0x" + Convert.ToString(fw_addr, 16) + Environment.NewLine;
                     if (!Check_FW_Info(fw, fw_addr))
                     {
                         MessageBox.Show("FW Info cannot be verified.Operation Cancelled.");
@@ -185,9 +185,8 @@ namespace ueboot_win
         {
             byte[] sign = new byte[64];
             byte[] info = new byte[96];
-            // Offsets are uint, so the long overloads of Array.Copy are used.
-            Array.Copy(fw_bag, offset + 96u, sign, 0L, 64L);
-            Array.Copy(fw_bag, (long)offset, info, 0L, 96L);
+            Array.Copy(fw_bag, offset + 96, sign, 0, 64);
+            Array.Copy(fw_bag, offset, info, 0, 96);
             if (!PublicKeyAuth.VerifyDetached(sign, info, pub_key))
             {
                 return false;
@@ -255,7 +254,7 @@ namespace ueboot_win
                 for (int i = 0; i < fw_bag_info[0]; i++)
                 {
                     uint fw_addr = BitConverter.ToUInt32(fw_bag_info, i * 4 + 7);
-                    tb_result.Text += "FW " + i.ToString() + " at bag address:0x" + Convert.ToString((long)fw_addr, 16) + Environment.NewLine;
+                    tb_result.Text += "FW " + i.ToString() + " at bag address:0x" + Convert.ToString(fw_addr, 16) + Environment.NewLine;
                     if (!Check_FW_Info(fw, fw_addr))
                     {
                         MessageBox.Show("FW Info cannot be verified.Operation Cancelled.");
@@ -310,7 +309,7 @@ namespace ueboot_win
                 // chunks are 59, 59 and 12 bytes, sent with offsets 59, 118 and 130.
                 pending_tx_bytes = BitConverter.GetBytes(pending_transmit_len + transmitted_length);
                 Array.Copy(pending_tx_bytes, 0, tx_buffer, 1, 4);
-                Array.Copy(fw, (long)transmitted_length, tx_buffer, 5L, (long)pending_transmit_len);
+                Array.Copy(fw, transmitted_length, tx_buffer, 5, pending_transmit_len);
                 rx_buffer = await USB.WriteAndReadCmd(tx_buffer);
                 // The offset advances only on status 1. A refused chunk is sent again unchanged on
                 // the next pass.
