@@ -74,10 +74,9 @@ namespace ueboot_win
         /// </summary>
         private async Task<byte[]> Read_Device_Info()
         {
-            byte[] readbuffer = new byte[64];
             byte[] temp_tx = new byte[64];
             temp_tx[0] = 1;
-            readbuffer = await USB.WriteAndReadCmd(temp_tx);
+            byte[] readbuffer = await USB.WriteAndReadCmd(temp_tx);
             byte[] dev_info = new byte[62];
             if (readbuffer[0] == 1 && readbuffer[1] == 1)
             {
@@ -93,10 +92,9 @@ namespace ueboot_win
         /// </summary>
         private async Task<byte[]> Read_Device_BB_Address()
         {
-            byte[] readbuffer = new byte[64];
             byte[] temp_tx = new byte[64];
             temp_tx[0] = 5;
-            readbuffer = await USB.WriteAndReadCmd(temp_tx);
+            byte[] readbuffer = await USB.WriteAndReadCmd(temp_tx);
             byte[] bb = new byte[6];
             if (readbuffer[0] == 5 && readbuffer[1] == 1)
             {
@@ -265,7 +263,7 @@ namespace ueboot_win
                 }
             }
             byte[] tx_buffer = new byte[64];
-            byte[] rx_buffer = new byte[64];
+            byte[] rx_buffer;
             uint transmitted_length = 0;
             uint fw_bag_len = 0;
             uint pending_transmit_len = 0;
